@@ -1,0 +1,36 @@
+using UnityEngine;
+
+public class fenger : MonoBehaviour {
+
+	public GameObject prefab;
+	private GameObject sounds; //this is the shockwave object
+
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		// Spawns only while f, e, n and g are all held.
+		if (Input.GetKey ("f")){
+		if (Input.GetKey ("e")){
+		if (Input.GetKey ("n")){
+		if (Input.GetKey ("g")){
+
+
+		// A destroyed object compares equal to null in Unity, so after w a new one can spawn.
+		if (sounds == null){
+			sounds = (GameObject) Instantiate(prefab, transform.position, Quaternion.identity);
+			sounds.transform.parent = gameObject.transform;//sticks to character by making child of character
+			sounds.transform.rotation = gameObject.transform.rotation;//shockwave will be aligned with character and not static
+		}
+	}
+	}
+	}
+	}
+		if (sounds != null && Input.GetKey ("w")){
+			Destroy (sounds.gameObject);//destroys shockwave to "disable" it.
+		}
+	}
+}
