@@ -1,0 +1,5 @@
+/// <summary>
+/// The random-clip player that shockwaveSound already is; it plays while enabled.
+/// </summary>
+public class SoundRandomScript : shockwaveSound {
+}
