@@ -49,7 +49,7 @@ public static class Scenes
             if (f.GetValue(script) != null) continue;
             if (f.FieldType == typeof(AnimationClip))
             {
-                AnimationClip clip = new AnimationClip(f.Name, length);
+                AnimationClip clip = new AnimationClip(f.Name, length) { wrapMode = WrapMode.Loop };
                 f.SetValue(script, clip);
                 if (animation != null) animation.AddClip(clip, clip.name);
             }
