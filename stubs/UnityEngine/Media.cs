@@ -150,7 +150,7 @@ namespace UnityEngine
             if (!playing) return;
             if (delay > 0) { delay -= dt; return; }
             time += dt * Math.Abs(pitch);
-            if (time >= clip.length) Stop();
+            if (clip == null || time >= clip.length) Stop();
         }
     }
 
