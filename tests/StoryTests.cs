@@ -203,3 +203,162 @@ public class StoryTests : GameTest
         Assert.Equal("10_InitialMenu", Application.loadedLevelName);
     }
 }
+
+public class LevelFlowTests : GameTest
+{
+    private static void SkipIntro()
+    {
+        Engine.Step();
+        Input.SetKey(KeyCode.Return, true);
+        Engine.Step(2);
+        Input.SetKey(KeyCode.Return, false);
+    }
+
+    private static GameObject Kill()
+    {
+        GameObject player = GameObject.FindGameObjectWithTag("Player");
+        GameObject crusher = new GameObject("Crusher");
+        crusher.transform.position = player.transform.position + Vector3.up;
+        crusher.AddComponent<BoxCollider>().isTrigger = true;
+        crusher.AddComponent<KillMachine>();
+        Seconds(7.5f);
+        return GameObject.FindGameObjectWithTag("Player");
+    }
+
+    [Fact]
+    public void AfterADeathTheReloadedLevelKeepsTheCheckpointAndTheCutsceneFlags()
+    {
+        Scenes.Register();
+        Engine.LoadLevel("20_Level_1");
+        SkipIntro();
+        RespawnManager manager = GameObject.FindGameObjectWithTag("RespawnManager").GetComponent<RespawnManager>();
+        Assert.True(manager.introDone);
+        GameObject.FindGameObjectWithTag("Player").transform.position = new Vector3(0, 0, 13.8f);
+        Engine.Step(2);
+        Assert.Equal(new Vector3(0, 1, 14), manager.currentPos);
+        manager.witchCutSceneDone = true;
+        GameObject player = Kill();
+        Assert.Equal("20_Level_1", Application.loadedLevelName);
+        Assert.Single(GameObject.FindGameObjectsWithTag("RespawnManager"));
+        Assert.Equal(new Vector3(0, 0, 14), new Vector3(player.transform.position.x, 0, player.transform.position.z));
+        Assert.False(GameObject.Find("IntroCamera"));
+        Assert.True(player.GetComponent<CameraOrientedCharacterController>().isControllable);
+        Assert.True(player.GetComponentInChildren<Magnet>().InitiallyCharged);
+
+        manager.RestartLevel();
+        Seconds(2.1f);
+        Assert.False(manager.introDone && manager.witchCutSceneDone);
+        player = GameObject.FindGameObjectWithTag("Player");
+        Engine.Step();
+        Assert.Equal(Vector3.zero, player.transform.position);
+        Assert.False(player.GetComponent<CameraOrientedCharacterController>().isControllable);
+        Assert.True(manager.introDone);
+    }
+
+    [Fact]
+    public void LevelLoaderTakesControlAndLoadsItsLevel()
+    {
+        Scenes.Register();
+        Engine.LoadLevel("20_Level_1");
+        SkipIntro();
+        GameObject end = new GameObject("LevelEnd");
+        end.transform.position = new Vector3(0, 1, 0);
+        end.AddComponent<SphereCollider>().isTrigger = true;
+        end.AddComponent<LevelLoader>().LevelName = "10_InitialMenu";
+        Engine.Step();
+        Assert.False(GameObject.FindGameObjectWithTag("Player").GetComponent<CameraOrientedCharacterController>().isControllable);
+        Seconds(2.1f);
+        Assert.Equal("10_InitialMenu", Application.loadedLevelName);
+        Assert.False(GameObject.FindGameObjectWithTag("RespawnManager").GetComponent<RespawnManager>().introDone);
+    }
+}
+
+public class WitchTests : GameTest
+{
+    private WitchCutScene cutscene;
+    private GameObject witch, sister;
+
+    private GameObject WitchScene()
+    {
+        return Level(() =>
+        {
+            GameObject scene = Scenes.Make("WitchScene", new Vector3(0, 1, 0), null, "Untagged", "Trigger");
+            Scenes.Shape<BoxCollider>(scene, true);
+            cutscene = scene.AddComponent<WitchCutScene>();
+            Scenes.Fill(cutscene, null, 2f);
+            cutscene.witchGrappingGirlAudio = new AudioClip("witchGrappingGirlAudio", 12);
+            cutscene.witchZappingBoyAudio = new AudioClip("witchZappingBoyAudio", 12);
+            cutscene.boyCloseUpAudio = new AudioClip("boyCloseUpAudio", 6);
+            foreach (string path in new[] { "WitchScenePath", "WitchSuckPath" })
+            {
+                iTweenPath p = Scenes.Make(path, Vector3.zero).AddComponent<iTweenPath>();
+                p.pathName = path;
+                p.nodes.Add(new Vector3(6, 4, -6));
+                p.nodes.Add(new Vector3(3, 3, -5));
+            }
+            witch = Scenes.Make("Witch", new Vector3(0, 0, 20), null, "Witch");
+            witch.AddComponent<NavMeshAgent>();
+            Scenes.Fill(witch.AddComponent<WitchStates>(), witch.AddComponent<Animation>());
+            GameObject carried = Scenes.Make("CarriedGirl", new Vector3(0, 0, 8.5f), witch);
+            Scenes.Make("carriedGirlPos", new Vector3(0, 1, 8.5f), carried);
+            witch.active = false;
+            sister = Scenes.Make("Sister", new Vector3(1, 0, -1), null, "Sister");
+            sister.AddComponent<NavMeshAgent>();
+            sister.AddComponent<AudioSource>();
+            FemaleAI girl = sister.AddComponent<FemaleAI>();
+            girl.talkClip = new AudioClip("girlTalk", 3);
+            cutscene.Witch = witch.transform;
+            cutscene.carriedGirl = carried.transform;
+            cutscene.lightning = Scenes.Make("Lightning", new Vector3(0, 2, 8)).transform;
+            cutscene.takeCansPos = Scenes.Make("TakeCans", new Vector3(0, 0, 3)).transform;
+            cutscene.takeCansFemalePos = Scenes.Make("TakeCansFemale", new Vector3(1, 0, 3)).transform;
+            cutscene.trolley = Scenes.Make("Trolley", new Vector3(0, 0, 5)).transform;
+            cutscene.witchStandPos = Scenes.Make("WitchStand", new Vector3(0, 0, 8)).transform;
+            foreach (string cam in new[] { "witchCam", "boyCam", "girlCam", "kidsCam" })
+                typeof(WitchCutScene).GetField(cam).SetValue(cutscene, Scenes.Make(cam, new Vector3(2, 1.5f, 4)).transform);
+        });
+    }
+
+    [Fact]
+    public void TheWitchCutscenePlaysThroughAndHandsBackControlWithTheMagnetCharged()
+    {
+        GameObject player = WitchScene();
+        sister.GetComponent<FemaleAI>().objectToFollow = player;
+        CameraOrientedCharacterController boy = player.GetComponent<CameraOrientedCharacterController>();
+        Engine.Step();
+        Assert.False(boy.isControllable);
+        Assert.False(player.GetComponent<ThirdPersonCamera>().isEnabled);
+        Until(() => witch.active, 8);
+        Until(() => witch.animation["furiousAnimation"].enabled, 10);
+        Until(() => Engine.Played.Contains("girlTalk"), 10);
+        Until(() => !sister.active, 20);
+        Assert.True(witch.transform.FindChild("CarriedGirl").gameObject.active);
+        Until(() => player.GetComponentInChildren<Magnet>().InitiallyCharged, 25);
+        Until(() => boy.isControllable, 15);
+        Assert.True(boy.metWitch);
+        Assert.False(witch.active);
+        Assert.True(player.GetComponent<ThirdPersonCamera>().isEnabled);
+        Assert.False(GameObject.Find("WitchScene"));
+        string[] lines = { "StartAudio", "witchApproachingAudio", "witchCloseUpAudio", "boyCloseUpAudio", "witchGrappingGirlAudio",
+            "witchGrappingGirlAudio2", "witchZappingBoyAudio", "witchWalkOffAudio" };
+        Assert.Equal(lines, Engine.Played.Where(p => p.StartsWith("witch") || p.StartsWith("boy") || p == "StartAudio").ToArray());
+        Engine.Step();
+        Assert.Equal("girlDroppedCans", GameObject.FindGameObjectWithTag("NarratorManager").audio.clip.name);
+    }
+
+    [Fact]
+    public void ReturnSkipsTheWitchCutscene()
+    {
+        GameObject player = WitchScene();
+        Seconds(3);
+        Input.SetKey(KeyCode.Return, true);
+        Engine.Step();
+        CameraOrientedCharacterController boy = player.GetComponent<CameraOrientedCharacterController>();
+        Assert.True(boy.isControllable);
+        Assert.True(boy.metWitch);
+        Assert.True(player.GetComponentInChildren<Magnet>().InitiallyCharged);
+        Assert.False(sister.active);
+        Assert.False(GameObject.Find("WitchScene"));
+        Assert.False(player.GetComponent<NavMeshAgent>().enabled);
+    }
+}
