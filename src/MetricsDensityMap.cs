@@ -189,11 +189,11 @@ public class MetricsDensityMap : MetricsVisualisation {
                     }
                 }
 
-                // Cell counts over the bounds, e.g. a 10-unit span at resolution 1 gives 10 cells,
-                // rounded up to 16 by correctNumber.
-                xLength = Mathf.CeilToInt((xMax - xMin) / MapResolution);
-                yLength = Mathf.CeilToInt((yMax - yMin) / MapResolution);
-                zLength = Mathf.CeilToInt((zMax - zMin) / MapResolution);
+                // Cell counts over the bounds, the maximum's own cell included, e.g. a 10-unit span at
+                // resolution 1 gives 11 cells, rounded up to 16 by correctNumber.
+                xLength = Mathf.FloorToInt((xMax - xMin) / MapResolution) + 1;
+                yLength = Mathf.FloorToInt((yMax - yMin) / MapResolution) + 1;
+                zLength = Mathf.FloorToInt((zMax - zMin) / MapResolution) + 1;
                 xLength = correctNumber(xLength);
                 yLength = correctNumber(yLength);
                 zLength = correctNumber(zLength);
