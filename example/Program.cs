@@ -69,7 +69,16 @@ public static class Program
         Say("switch: the player stepped on it, gate on = " + gate.active);
         Say("checkpoint: stored at " + boy.lastCheckPoint);
         if (Scenes.MetricsServer != null)
-            Say("metrics: tracked positions posted to " + Scenes.MetricsServer);
+        {
+            Metrics metrics = Metrics.GetInstance();
+            WWWForm form = new WWWForm();
+            form.AddField("service", "objectsessions");
+            form.AddField("game", metrics.GameName);
+            form.AddField("level", Metrics.GetSceneName());
+            form.AddField("object", player.name);
+            WWW sessions = new WWW(metrics.ServerAdress + metrics.ServerScript, form);
+            Say("metrics: the server returns the sessions of " + player.name + " (id:samples:playtime:created): " + (sessions.error ?? sessions.text));
+        }
         Say("end");
         return 0;
     }
