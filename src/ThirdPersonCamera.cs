@@ -39,7 +39,7 @@ public class ThirdPersonCamera : MonoBehaviour {
 		Transform cam = Camera.main.transform;
 		Vector3 target = transform.position + Vector3.up * targetYOffset;
 		Vector3 back = -player.avatarForwardVector.normalized;
-		Vector3 side = Vector3.Cross(Vector3.up, back);
+		Vector3 side = Vector3.Cross(back, Vector3.up);
 		cam.position = target + Quaternion.AngleAxis(tilt, side) * (back * distance) + Vector3.up * height;
 		cam.LookAt(target);
 	}

@@ -224,3 +224,71 @@ public class PlayerTests : GameTest
         Assert.True(far.gameObject.active);
     }
 }
+
+public class StateMachineTests : GameTest
+{
+    [Fact]
+    public void HeldStatesRefuseSetStateUntilTheirTimeButYieldToForceState()
+    {
+        StateMachine<CharacterState> s = new StateMachine<CharacterState>(CharacterState.Idle);
+        int changes = 0;
+        s.OnStateChange += (from, to, length) => changes++;
+        Assert.True(s.SetState(CharacterState.Jumping, 1, true));
+        Assert.False(s.SetState(CharacterState.Running));
+        Seconds(0.5f);
+        Assert.False(s.SetState(CharacterState.Running, 5, true));
+        s.ForceState(CharacterState.Dieing, 2);
+        Seconds(1.9f);
+        Assert.False(s.SetState(CharacterState.Idle));
+        Seconds(0.2f);
+        Assert.True(s.SetState(CharacterState.Dieing, 1, true));
+        Assert.False(s.SetState(CharacterState.Idle));
+        Assert.Equal(2, changes);
+        Seconds(1.1f);
+        Assert.True(s.SetState(CharacterState.Idle));
+        Assert.True(s.isState(CharacterState.Idle));
+        Assert.Equal(3, changes);
+    }
+
+    [Fact]
+    public void TheIdleCycleRestsFidgetsAndEndsBored()
+    {
+        StateMachine<CharacterState> s = new StateMachine<CharacterState>(CharacterState.Running);
+        System.Func<bool> idle = () => s.SetState(CharacterState.Idle, CharacterState.IdleTurn, CharacterState.Dance, 2, 1, 6);
+        idle();
+        Assert.True(s.isState(CharacterState.Idle));
+        for (int i = 0; i < 101; i++) { Engine.Step(); idle(); }
+        Assert.True(s.isState(CharacterState.IdleTurn));
+        Assert.False(idle());
+        Seconds(1.1f);
+        idle();
+        Assert.True(s.isState(CharacterState.Idle));
+        for (int i = 0; i < 200; i++) { Engine.Step(); idle(); }
+        Assert.True(s.isState(CharacterState.Dance));
+        Seconds(5);
+        idle();
+        Assert.True(s.isState(CharacterState.Dance));
+    }
+}
+
+public class CameraTests : GameTest
+{
+    [Fact]
+    public void TheCameraStaysBehindTheBoyAsTheMouseTurnsAndTiltsIt()
+    {
+        GameObject player = Level(() => Scenes.Fill(Scenes.Make("PauseMenu", Vector3.zero).AddComponent<Pause>()));
+        Engine.Step();
+        Transform cam = Camera.main.transform;
+        Assert.InRange(cam.position.z, -5.1f, -4.9f);
+        Assert.True(Vector3.Angle(cam.forward, player.transform.position + Vector3.up * 1.5f - cam.position) < 1);
+        Assert.True(Screen.lockCursor);
+        Input.SetAxis("Mouse X", 1);
+        Engine.Step(6);
+        Input.SetAxis("Mouse X", 0);
+        Assert.InRange(cam.position.x, -5.1f, -4.9f);
+        float height = cam.position.y;
+        Input.SetAxis("Mouse Y", -1);
+        Engine.Step(4);
+        Assert.InRange(cam.position.y - height, 5 * Mathf.Sin(10 * Mathf.Deg2Rad) - 0.05f, 5 * Mathf.Sin(10 * Mathf.Deg2Rad) + 0.05f);
+    }
+}
