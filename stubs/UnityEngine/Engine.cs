@@ -302,21 +302,17 @@ namespace UnityEngine
         {
             GameObject source = original as GameObject ?? ((Component)original).gameObject;
             Dictionary<object, object> map = new Dictionary<object, object>();
-            List<Component> copies = new List<Component>();
+            List<KeyValuePair<Component, Component>> copies = new List<KeyValuePair<Component, Component>>();
             GameObject copy = CloneTree(source, map, copies);
             copy.name = source.name + "(Clone)";
-            foreach (Component c in copies)
-            {
-                Component from = (Component)map.First(p => p.Value == (object)c).Key;
-                c.CopyFrom(from, map);
-            }
+            foreach (KeyValuePair<Component, Component> c in copies) c.Value.CopyFrom(c.Key, map);
             if (position.HasValue) copy.transform.position = position.Value;
             if (rotation.HasValue) copy.transform.rotation = rotation.Value;
-            foreach (Component c in copies) if (c is MonoBehaviour) Awaken((MonoBehaviour)c);
+            foreach (KeyValuePair<Component, Component> c in copies) if (c.Value is MonoBehaviour) Awaken((MonoBehaviour)c.Value);
             return map[original] as Object;
         }
 
-        private static GameObject CloneTree(GameObject source, Dictionary<object, object> map, List<Component> copies)
+        private static GameObject CloneTree(GameObject source, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> copies)
         {
             GameObject go = new GameObject(source.name) { tag = source.tag, layer = source.layer, activeSelf = source.activeSelf };
             go.transform.localPosition = source.transform.localPosition;
@@ -330,7 +326,7 @@ namespace UnityEngine
                 copy.go = go;
                 go.components.Add(copy);
                 map[c] = copy;
-                copies.Add(copy);
+                copies.Add(new KeyValuePair<Component, Component>(c, copy));
             }
             foreach (Transform child in source.transform.children.ToList())
             {

@@ -71,7 +71,7 @@ namespace UnityEngine
             Box(out a, out b);
             return a.x <= max.x && b.x >= min.x && a.y <= max.y && b.y >= min.y && a.z <= max.z && b.z >= min.z;
         }
-        /// <summary>The first point along the ray, by sampling; a ray that starts inside finds nothing.</summary>
+        /// <summary>The distance along the ray to the shape, stepping by the distance left; a ray that starts inside finds nothing.</summary>
         internal float Cast(Ray ray, float maxDistance)
         {
             const float step = 0.01f;
