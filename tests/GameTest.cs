@@ -45,6 +45,15 @@ public abstract class GameTest
 
     protected static void Seconds(float seconds) { Engine.Step((int)Math.Round(seconds / Engine.FrameTime)); }
 
+    /// <summary>Return, as the player presses it to skip the intro of a level just loaded.</summary>
+    protected static void SkipIntro()
+    {
+        Engine.Step();
+        Input.SetKey(KeyCode.Return, true);
+        Engine.Step(2);
+        Input.SetKey(KeyCode.Return, false);
+    }
+
     protected static void Hold(string button, bool down)
     {
         Input.SetButton(button, down);

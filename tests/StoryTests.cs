@@ -174,10 +174,7 @@ public class StoryTests : GameTest
     {
         Scenes.Register();
         Engine.LoadLevel("20_Level_1");
-        Engine.Step();
-        Input.SetKey(KeyCode.Return, true);
-        Engine.Step(2);
-        Input.SetKey(KeyCode.Return, false);
+        SkipIntro();
         Input.SetKey(KeyCode.F, true);
         Engine.Step();
         Assert.True(Screen.fullScreen);
@@ -192,8 +189,7 @@ public class StoryTests : GameTest
         Assert.False(oldPlayer);
         Assert.Equal("20_Level_1", Application.loadedLevelName);
         Assert.False(GameObject.FindGameObjectWithTag("Player").GetComponent<CameraOrientedCharacterController>().isControllable);
-        Input.SetKey(KeyCode.Return, true);
-        Engine.Step(2);
+        SkipIntro();
         Input.SetKey(KeyCode.P, true);
         Engine.Step(2);
         GUI.Item menu = Engine.Drawn.Single(i => i.text == "Main Menu");
@@ -206,14 +202,6 @@ public class StoryTests : GameTest
 
 public class LevelFlowTests : GameTest
 {
-    private static void SkipIntro()
-    {
-        Engine.Step();
-        Input.SetKey(KeyCode.Return, true);
-        Engine.Step(2);
-        Input.SetKey(KeyCode.Return, false);
-    }
-
     private static GameObject Kill()
     {
         GameObject player = GameObject.FindGameObjectWithTag("Player");
