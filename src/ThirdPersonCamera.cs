@@ -14,9 +14,14 @@ public class ThirdPersonCamera : MonoBehaviour {
 
 	private float tilt;
 	private CameraOrientedCharacterController player;
+	private Pause pause;
 
 	void Awake() {
 		player = GetComponent<CameraOrientedCharacterController>();
+	}
+
+	void Start() {
+		pause = FindObjectOfType(typeof(Pause)) as Pause;
 	}
 
 	void LateUpdate() {
@@ -25,7 +30,6 @@ public class ThirdPersonCamera : MonoBehaviour {
 			return;
 		if (controlLock) {
 			// The pause menu's sensitivity slider scales the tilt.
-			Pause pause = FindObjectOfType(typeof(Pause)) as Pause;
 			float sensitivity = pause != null ? pause.GetSensMultiplier() : 1f;
 			tilt = Mathf.Clamp(tilt - Input.GetAxis("Mouse Y") * tiltSpeed * sensitivity, -30f, 60f);
 		}

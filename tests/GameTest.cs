@@ -54,6 +54,14 @@ public abstract class GameTest
         Input.SetKey(KeyCode.Return, false);
     }
 
+    /// <summary>Level 1 loaded as the game loads it, its intro skipped.</summary>
+    protected static void PlayLevel1()
+    {
+        Scenes.Register();
+        Engine.LoadLevel("20_Level_1");
+        SkipIntro();
+    }
+
     protected static void Hold(string button, bool down)
     {
         Input.SetButton(button, down);

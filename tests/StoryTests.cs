@@ -172,9 +172,7 @@ public class StoryTests : GameTest
     [Fact]
     public void PauseMenuButtonsRestartTheLevelOrGoToTheMenu()
     {
-        Scenes.Register();
-        Engine.LoadLevel("20_Level_1");
-        SkipIntro();
+        PlayLevel1();
         Input.SetKey(KeyCode.F, true);
         Engine.Step();
         Assert.True(Screen.fullScreen);
@@ -216,9 +214,7 @@ public class LevelFlowTests : GameTest
     [Fact]
     public void AfterADeathTheReloadedLevelKeepsTheCheckpointAndTheCutsceneFlags()
     {
-        Scenes.Register();
-        Engine.LoadLevel("20_Level_1");
-        SkipIntro();
+        PlayLevel1();
         RespawnManager manager = GameObject.FindGameObjectWithTag("RespawnManager").GetComponent<RespawnManager>();
         Assert.True(manager.introDone);
         GameObject.FindGameObjectWithTag("Player").transform.position = new Vector3(0, 0, 13.8f);
@@ -246,9 +242,7 @@ public class LevelFlowTests : GameTest
     [Fact]
     public void LevelLoaderTakesControlAndLoadsItsLevel()
     {
-        Scenes.Register();
-        Engine.LoadLevel("20_Level_1");
-        SkipIntro();
+        PlayLevel1();
         GameObject end = new GameObject("LevelEnd");
         end.transform.position = new Vector3(0, 1, 0);
         end.AddComponent<SphereCollider>().isTrigger = true;
