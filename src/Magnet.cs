@@ -362,6 +362,7 @@ public class Magnet : MonoBehaviour {
 		}
 		
 		if(isTornado == true){
+			chargeTornado();
 			rotationRadiusAdd = 0f;
 			rotationHeightAdd = 0f;
 		
@@ -472,7 +473,7 @@ public class Magnet : MonoBehaviour {
 		// Metals that were not reported again stop shaking and lose their attractor, so they get a
 		// new random one when they come back into range.
 		for(int i=0; i < oldMetalsInRange.Count; i++){
-			if(!(metalsInRange.Contains(oldMetalsInRange[i]))){
+			if(!(metalsInRange.Contains(oldMetalsInRange[i])) && oldMetalsInRange[i].GetComponent<Metal>() != null){
 					oldMetalsInRange[i].GetComponent<Metal>().StopShake();
 					oldMetalsInRange[i].GetComponent<Metal>().attractor = null;
 			}

@@ -89,6 +89,17 @@ public class PlayerTests : GameTest
     }
 
     [Fact]
+    public void MetalLayerObjectsWithoutAMetalScriptAreSkippedInRangeAndOut()
+    {
+        GameObject pipe = null;
+        Charged(() => pipe = Scenes.Shape<SphereCollider>(Scenes.Make("Pipe", new Vector3(0, 0.5f, 3), null, "Untagged", "Metal"), false).gameObject);
+        Engine.Step(2);
+        pipe.transform.position = new Vector3(0, 0.5f, 50);
+        Engine.Step(2);
+        Assert.Equal(0f, Magnet.Mass);
+    }
+
+    [Fact]
     public void MassTiersFollowTheThresholdsAndTheTornado()
     {
         Charged();
@@ -203,9 +214,11 @@ public class PlayerTests : GameTest
         Seconds(0.1f);
         Assert.True(Magnet.isTornado);
         Assert.InRange(Vector3.Distance(can.transform.position, Magnet.transform.position), 1.5f, 2.1f);
+        Vector3 spinning = can.rigidbody.velocity;
         Hold("Explode", false);
-        Seconds(0.1f);
+        Engine.Step();
         Assert.True(can.isDetached);
+        Assert.True(Vector3.Dot(can.rigidbody.velocity - spinning, Camera.main.ScreenPointToRay(Input.mousePosition).direction) > 4);
         Assert.Equal(0f, Magnet.Mass);
         Seconds(5);
         Assert.False(Magnet.haveTornadoPotion);
