@@ -78,7 +78,6 @@ public static class Scenes
     {
         Animation cameraAnimation = MainCamera().gameObject.AddComponent<Animation>();
         cameraAnimation.AddClip(new AnimationClip("Play", 2f), "Play");
-        Make("MenuPlayer", Vector3.zero, null, "Player");
         GameObject menu = Make("Menu", Vector3.zero);
         GameObject cans = Make("Cans", Vector3.zero, menu);
         cans.AddComponent<AudioSource>();

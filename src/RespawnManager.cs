@@ -61,9 +61,7 @@ public class RespawnManager : MonoBehaviour
 			Screen.showCursor = true;
 			Screen.lockCursor = false;
 		}
-		// Every loaded scene, including the menu, needs a Player-tagged object, or this line
-		// throws.
-		player = GameObject.FindGameObjectWithTag("Player").transform;
+		player = GameObject.FindGameObjectWithTag("Player") != null ? GameObject.FindGameObjectWithTag("Player").transform : null;
 		// Once the intro has played, reloads deactivate its camera.
 		if(introDone)
 		{
