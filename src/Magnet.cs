@@ -538,7 +538,7 @@ public class Magnet : MonoBehaviour {
 									draggingMetals = draggingMetals.OrderBy(m => m.GetComponent<Metal>().mass).ToList();
 								}
 							}
-							metalsInRange.RemoveAt(i);		//remove from current list so we don't drag it again
+							metalsInRange.RemoveAt(i--);		//remove from current list so we don't drag it again
 	
 							metalInRange.AttatchDrag(this.transform, isTornado);
 						} else {
@@ -573,7 +573,7 @@ public class Magnet : MonoBehaviour {
 											}
 										}
 										
-										metalsInRange.RemoveAt(i);
+										metalsInRange.RemoveAt(i--);
 										
 										attached = true;
 										

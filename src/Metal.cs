@@ -122,7 +122,7 @@ public class Metal : MonoBehaviour {
 				else if(isShaking)
 				{
 					SoundRandomScript[] ss = this.GetComponents<SoundRandomScript>();
-					if(ss[1] != null) //is shaking
+					if(ss.Length > 1 && ss[1] != null) //is shaking
 					{
 						ss[1].enabled = true; //play shake sounds
 					}
@@ -130,7 +130,7 @@ public class Metal : MonoBehaviour {
 				if(!isShaking)
 				{
 					SoundRandomScript[] ss = this.GetComponents<SoundRandomScript>();
-					if(ss[1] != null)
+					if(ss.Length > 1 && ss[1] != null)
 						ss[1].enabled = false; //stop shake sounds
 				}
 			}
@@ -146,7 +146,8 @@ public class Metal : MonoBehaviour {
 					if(tw != null)
 					{
 						sounds[0].enabled = false; //stop attract sounds
-						sounds[1].enabled = true; // play shake sounds
+						if(sounds.Length > 1)
+							sounds[1].enabled = true; // play shake sounds
 					}
 					else if(sounds.Length < 2)
 					{
@@ -161,11 +162,13 @@ public class Metal : MonoBehaviour {
 					{
 						
 						sounds[0].enabled = true;
-						sounds[1].enabled = false;
+						if(sounds.Length > 1)
+							sounds[1].enabled = false;
 					}
 					if (!isShaking && !attractor)
 					{
-						sounds[1].enabled = false;
+						if(sounds.Length > 1)
+							sounds[1].enabled = false;
 						sounds[0].enabled = false;
 						attracting = false;
 					}//stop all sounds

@@ -80,9 +80,10 @@ public class ShockWave : MonoBehaviour
                 	}
 				}
 			}
-			else if (t > 1.0f && isOn){ // stayWhileDemagnetized
+			else if (t > 1.0f && isOn && pulsating){ // stayWhileDemagnetized
 			
-				// Pulsing runs only once the outer wave is full size and before a fade-out ends.
+				// Pulsing runs only when pulsating, once the outer wave is full size and before a
+				// fade-out ends.
 				// An invisible inner wave restarts from scale zero.
 				if (innerWave.renderer.material.color.a <=0){
 				

@@ -10,6 +10,6 @@ public class TornadoPack : PickUpBase
 		// The player's child Magnet runs tornado mode for tornadoTimeOut seconds.
 		player.GetComponentInChildren<Magnet>().tornadoMode(tornadoTimeOut);
         if(HurricaneSound)
-            AudioSource.PlayClipAtPoint(HurricaneSound, Vector3.one);
+            AudioSource.PlayClipAtPoint(HurricaneSound, transform.position);
 	}
 }

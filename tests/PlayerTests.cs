@@ -49,7 +49,16 @@ public class PlayerTests : GameTest
     public void ChargedMagnetPullsACanThatSticksToTheBodyAndGlows()
     {
         Metal can = null;
-        Charged(() => can = Scenes.Can(new Vector3(0, 0.2f, 6)));
+        Charged(() =>
+        {
+            can = Scenes.Can(new Vector3(0, 0.2f, 6));
+            // A single sound, in a child or on the metal itself; the second can is out of reach.
+            foreach (GameObject holder in new[] { Scenes.Make("AttractSound", can.transform.position, can.gameObject), Scenes.Can(new Vector3(30, 0.2f, 0)).gameObject })
+            {
+                holder.AddComponent<SoundPriorityScript>();
+                holder.AddComponent<SoundRandomScript>().sounds = new AudioClip[0];
+            }
+        });
         Until(() => !can.isDetached, 3);
         Assert.Equal(1f, Magnet.Mass);
         Assert.Equal(LayerMask.NameToLayer("StickingMetal"), can.gameObject.layer);
@@ -58,6 +67,16 @@ public class PlayerTests : GameTest
         player.transform.position += Vector3.right * 3;
         Engine.Step();
         Assert.True(Vector3.Distance(can.transform.position, Magnet.transform.position) < 1);
+    }
+
+    [Fact]
+    public void CansThatReachTheBodyInTheSameStepBothStick()
+    {
+        Metal left = null, right = null;
+        Charged(() => { left = Scenes.Can(new Vector3(-1.5f, 0.2f, 3)); right = Scenes.Can(new Vector3(1.5f, 0.2f, 3)); });
+        Until(() => !left.isDetached || !right.isDetached, 3);
+        Assert.False(left.isDetached || right.isDetached);
+        Assert.Equal(2f, Magnet.Mass);
     }
 
     [Fact]
