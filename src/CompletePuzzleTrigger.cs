@@ -8,7 +8,7 @@ public class CompletePuzzleTrigger : MonoBehaviour
     {
         if (other.gameObject.tag.Equals("Player"))
         {
-            AudioSource.PlayClipAtPoint(puzzleCompletedTheme, Vector3.one);
+            AudioSource.PlayClipAtPoint(puzzleCompletedTheme, transform.position);
             // Destroying the trigger after the first player entry plays the theme only once.
             Destroy(gameObject);
         }

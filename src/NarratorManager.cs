@@ -13,7 +13,7 @@ public class NarratorManager: MonoBehaviour {
     int subIncrementer = 0;
     float subStartTime = 0.0f;
     
-    bool adding = false;
+    int adding = 0;
     
     
     Subs s;
@@ -98,14 +98,14 @@ public class NarratorManager: MonoBehaviour {
     /// </summary>
     IEnumerator delayedAddClip(Narration n, float delay)
     {
-        adding = true;
+        adding++;
         yield return new WaitForSeconds(delay);
         if (n != null)
             que.Add(n);
-        adding = false;
+        adding--;
     }
     
-    public bool IsAdding(){return adding;}
+    public bool IsAdding(){return adding > 0;}
     
     public bool isPlaying()
     {

@@ -54,9 +54,9 @@ public class SplashScreen : MonoBehaviour
 		if (progress != 1.0f)
 			GUI.DrawTexture(new Rect(0, Screen.height - 6, Screen.width * progress, 6), load);
 
-		// trigged makes this fire only once, so if the scene is not yet fully streamed at timeout,
-		// no load is started later.
-		if (timeout < Time.time && !trigged)
+		// trigged makes this fire only once; a scene not yet fully streamed at timeout is loaded
+		// once it is.
+		if (timeout < Time.time && !trigged && progress == 1.0f)
 		{
 			trigged = true;
 			if(loadMenu)

@@ -119,8 +119,12 @@ public class StoryTests : GameTest
     public void SplashFadesToTheMenuWhoseButtonsHighlightSaveTheLanguageAndPlay()
     {
         Scenes.Register();
+        Application.streamProgress = 0.5f;
         Engine.LoadLevel("00_Logo");
-        Until(() => Application.loadedLevelName == "10_InitialMenu", 7.2f);
+        Seconds(6);
+        Assert.Equal("00_Logo", Application.loadedLevelName);
+        Application.streamProgress = 1;
+        Until(() => Application.loadedLevelName == "10_InitialMenu", 2.2f);
         Assert.True(Application.loadedLevelName == "10_InitialMenu");
         GameObject danish = GameObject.Find("/Menu/DanishButton");
         danish.SendMessage("OnMouseEnter");

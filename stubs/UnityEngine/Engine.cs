@@ -33,7 +33,7 @@ namespace UnityEngine
             objects.Clear(); scenes.Clear(); doomed.Clear(); Played.Clear();
             pendingLevel = -1; frame = 0; building = false;
             Time.Reset(); Input.Reset(); GUI.Reset(); Physics.Reset(); PlayerPrefs.Load(prefsFile);
-            Application.isPlaying = true; Application.isEditor = false;
+            Application.isPlaying = true; Application.isEditor = false; Application.streamProgress = 1;
             Application.loadedLevel = -1; Application.loadedLevelName = "";
             Screen.width = 1280; Screen.height = 720; Screen.showCursor = true; Screen.lockCursor = false; Screen.fullScreen = false;
             RenderSettings.ambientLight = new Color(0.2f, 0.2f, 0.2f);
@@ -376,8 +376,9 @@ namespace UnityEngine
         public static string loadedLevelName = "";
         public static void LoadLevel(string name) { Engine.RequestLevel(Engine.SceneIndex(name)); }
         public static void LoadLevel(int index) { Engine.RequestLevel(index); }
-        /// <summary>All levels are local, so every level is fully streamed.</summary>
-        public static float GetStreamProgressForLevel(string levelName) { Engine.SceneIndex(levelName); return 1; }
+        /// <summary>Every level is fully streamed unless the host lowers streamProgress.</summary>
+        public static float streamProgress = 1;
+        public static float GetStreamProgressForLevel(string levelName) { Engine.SceneIndex(levelName); return streamProgress; }
     }
 
     /// <summary>The host sets axes, buttons, keys and the mouse; the Down and Up reads are true on the frame of the change.</summary>
