@@ -21,14 +21,14 @@ public class ContainerSound : MonoBehaviour {
         SoundNonLoopRandomScript soundScript = this.GetComponent<SoundNonLoopRandomScript>();
         soundScript.PlaySound();
 
-        StartCoroutine("TurnLightningOff");
         particles = (GameObject)Instantiate(prefab, this.transform.position, Quaternion.identity);
         // Parented so the sparks follow the container.
         particles.transform.parent = gameObject.transform;
+        StartCoroutine("TurnLightningOff", particles);
 
 
 	}
-    private IEnumerator TurnLightningOff() {
+    private IEnumerator TurnLightningOff(GameObject particles) {
         yield return new WaitForSeconds(3);
         Destroy(particles);
     }

@@ -168,7 +168,7 @@ public class DogAI : MonoBehaviour
 		case DogBehaviour.SniffMetal:
 
 			SniffMetal ();
-			animation.CrossFade (transitionToEatAnimation.name);
+			animation.CrossFade (transitionToSniffAnimation.name);
 			// SniffMetal is only the lead-in; RealSniff follows after sniffAnimationLength.
 			state.SetState (DogBehaviour.RealSniff, sniffAnimationLength, true);
 			break;

@@ -100,15 +100,16 @@ public class DogSounds : MonoBehaviour
 		audio.Play ();
 	}
 	/// <summary>
-	/// Volume is recomputed every frame, so changes to the priority volume apply to a sound already
-	/// playing.
+	/// Volume is recomputed every frame from the playing clip's own entry, so changes to the priority
+	/// volume apply to a sound already playing.
 	/// </summary>
 	void Update ()
 	{
 		
 		for (int i = 0; i < sounds.Length; i++)
 		{
-			audio.volume = priorityScript.PrioritizedVolume * volumeMaster * volumes [i] + randomVolVals;
+			if (sounds [i] == audio.clip)
+				audio.volume = priorityScript.PrioritizedVolume * volumeMaster * volumes [i] + randomVolVals;
 		}
 	}
 

@@ -84,9 +84,9 @@ public class Drone0 : MonoBehaviour
 			{
 				audios[1].Play();
 			}
-			if (audios[1].volume == 0)
+			if (audios[0].volume == 0)
 			{
-				audios[1].Stop();
+				audios[0].Stop();
 			}
 			if (vols[1] < 1)
 			{

@@ -26,7 +26,10 @@ public class FloorSwitch : MonoBehaviour {
 			// Requires a child named "Magnet" on the player.
 			Magnet m = other.transform.FindChild("Magnet").GetComponent<Magnet>();
 			if(m.charMass >= requiredMass && OnSwitchOn != null)
+			{
+				StopCoroutine("startTimer");
 				OnSwitchOn();
+			}
 		}
 	}
 	
@@ -34,8 +37,7 @@ public class FloorSwitch : MonoBehaviour {
 	{
 		if(other.tag == "Player")
 		{
-			// Earlier timers are not cancelled, so re-entering within waitTime still ends in
-			// OnSwitchOff.
+			// Stepping back on heavy enough within waitTime cancels this timer in OnTriggerEnter.
 			StartCoroutine("startTimer");
 		}
 	}

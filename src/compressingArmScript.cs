@@ -28,7 +28,7 @@ public class compressingArmScript : MonoBehaviour {
 		// A volumeMaster of 0 or less silences every stump.
 		if(volumeMaster > 0)
 		{
-		int n = Random.Range(0, 1);
+		int n = Random.Range(0, sounds.Length);
 		// This random volume offset lasts until the next stump and is added to the clip volume in
 		// Update.
 		randomVolVals = Random.Range( volumeMin,  volumeMax);
@@ -47,7 +47,8 @@ public class compressingArmScript : MonoBehaviour {
 	{
 		for(int i =0; i< sounds.Length; ++i)
 		{
-			audio.volume = priorityScript.PrioritizedVolume * volumeMaster * (volumes[i] + randomVolVals);
+			if(sounds[i] == audio.clip)
+				audio.volume = priorityScript.PrioritizedVolume * volumeMaster * (volumes[i] + randomVolVals);
 		}
 	}
 }

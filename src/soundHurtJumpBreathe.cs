@@ -93,13 +93,16 @@ public class soundHurtJumpBreathe : MonoBehaviour
 		for (int i = 0; i < soundsHurt.Length; i++){
 			// Example: PrioritizedVolume 0.8, volumeMaster 1, entry 0.5, offset -0.1 gives
 			// 0.8*1*0.4 = 0.32.
-			audio.volume = (priorityScript.PrioritizedVolume)*volumeMaster*(volumesHurt[i] + randomVolVals);
+			if (soundsHurt[i] == audio.clip)
+				audio.volume = (priorityScript.PrioritizedVolume)*volumeMaster*(volumesHurt[i] + randomVolVals);
 		}
 		for (int i = 0; i < soundsJump.Length; i++){
-			audio.volume = (priorityScript.PrioritizedVolume)*volumeMaster*(volumesJump[i] + randomVolVals);
+			if (soundsJump[i] == audio.clip)
+				audio.volume = (priorityScript.PrioritizedVolume)*volumeMaster*(volumesJump[i] + randomVolVals);
 		}
 		for (int i = 0; i < soundsBreathe.Length; i++){
-			audio.volume = (priorityScript.PrioritizedVolume)*volumeMaster*(volumesBreathe[i] + randomVolVals);
+			if (soundsBreathe[i] == audio.clip)
+				audio.volume = (priorityScript.PrioritizedVolume)*volumeMaster*(volumesBreathe[i] + randomVolVals);
 		}
 		
 		GameObject MyMagnet = GameObject.FindGameObjectWithTag("Player");

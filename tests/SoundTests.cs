@@ -121,12 +121,14 @@ public class SoundTests : GameTest
             container.AddComponent<SoundNonLoopRandomScript>().sounds = Clips("bang", 1);
             container.AddComponent<ContainerSound>().prefab = sparks;
             Scenes.Can(new Vector3(-30, 4, 30));
+            Scenes.Can(new Vector3(-30, 5, 30));
             GameObject d = Scenes.Make("DogVoice", Vector3.zero);
             d.AddComponent<SoundPriorityScript>();
             dog = d.AddComponent<DogSounds>();
             dog.audio = d.AddComponent<AudioSource>();
             dog.sounds = Clips("dog", 14);
-            dog.volumes = Ones(14);
+            dog.volumes = Enumerable.Range(0, 14).Select(i => i / 20f).ToArray();
+            dog.volumeMin = dog.volumeMax = 0;
             dog.pitchs = Ones(14);
             GameObject v = Scenes.Make("Voice", Vector3.zero);
             v.AddComponent<SoundPriorityScript>();
@@ -157,6 +159,8 @@ public class SoundTests : GameTest
         dog.gameObject.SendMessage("PlayBark", SendMessageOptions.RequireReceiver);
         Assert.True(dog.audio.clip.name == "dog0" || dog.audio.clip.name == "dog1");
         Assert.True(dog.audio.isPlaying);
+        Engine.Step();
+        Assert.Equal(dog.GetComponent<SoundPriorityScript>().PrioritizedVolume * System.Array.IndexOf(dog.sounds, dog.audio.clip) / 20f, dog.audio.volume, 3);
         arm.SendMessage("PlayStump", SendMessageOptions.RequireReceiver);
         Assert.Contains("stump0", Engine.Played);
         voice.gameObject.SendMessage("PlaySoundHurt", SendMessageOptions.RequireReceiver);

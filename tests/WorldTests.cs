@@ -15,6 +15,11 @@ public class WorldTests : GameTest
         Until(() => gate.active, 3);
         Until(() => player.transform.position.z > 6, 3);
         Input.SetAxis("Vertical", 0);
+        Seconds(1);
+        player.transform.position = new Vector3(0, 0, 4);
+        Seconds(plate.waitTime);
+        Assert.True(gate.active);
+        player.transform.position = new Vector3(0, 0, 8);
         Seconds(plate.waitTime - 0.5f);
         Assert.True(gate.active);
         Seconds(1);
