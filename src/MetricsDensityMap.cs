@@ -98,6 +98,10 @@ public class MetricsDensityMap : MetricsVisualisation {
               
                 if (new_x >= 0 && new_y >= 0 && new_x < xLength && new_y < zLength) {
                     floatArray[new_x, new_y] += gaussianMap[i, j];
+                    // Overlapping spots can peak away from any centre, so every brushed cell counts.
+                    if (floatArray[new_x, new_y] > maxCount) {
+                        maxCount = floatArray[new_x, new_y];
+                    }
                 }
             }
         }
@@ -197,6 +201,9 @@ public class MetricsDensityMap : MetricsVisualisation {
                 xLength = correctNumber(xLength);
                 yLength = correctNumber(yLength);
                 zLength = correctNumber(zLength);
+                // The projection is square, so the grid is too: each cell covers MapResolution along
+                // x and z alike.
+                xLength = zLength = Mathf.Max(xLength, zLength);
                 // Only x and z are mapped; y is just used to place the projector above the highest
                 // point.
                 densityCount = new float[xLength, zLength];
@@ -255,6 +262,9 @@ public class MetricsDensityMap : MetricsVisualisation {
                 if (xLength > 2 && zLength > 2) {
 
                     Debug.Log("new texture: " + xLength + "x" + zLength);
+                    if (densityMap != null) {
+                        DestroyImmediate(densityMap);
+                    }
                     densityMap = new Texture2D(xLength, zLength, TextureFormat.RGB24, false);
                     // Heat maps blend between cells; density maps keep hard cell edges.
                     densityMap.filterMode = mapType == MapType.Heat ? FilterMode.Trilinear : FilterMode.Point;
@@ -276,8 +286,8 @@ public class MetricsDensityMap : MetricsVisualisation {
                     for (int x = 0; x < xLength; x++) {
                         for (int y = 0; y < zLength; y++) {
                             float countPos = densityCount[x, y];
-                            // If nothing was counted maxCount is 0 and this divides by zero.
-                            float countRelative = countPos / maxCount;
+                            // If nothing was counted maxCount is 0 and every cell gets the minimum.
+                            float countRelative = maxCount > 0f ? countPos / maxCount : 0f;
                             Color blend;
 
                             if (ColorPalette == null) {
@@ -304,8 +314,8 @@ public class MetricsDensityMap : MetricsVisualisation {
 
                     float xExtent = xLength * MapResolution;
                     float zExtent = zLength * MapResolution;
-                    // Orthographic size is half of the larger side, so the square projection
-                    // covers the whole grid; non-square grids stretch along the shorter side.
+                    // Orthographic size is half of the side, so the square projection covers the
+                    // whole square grid.
                     float extent = Mathf.Max(xExtent, zExtent);
                     float extentHalf = extent / 2;
 

@@ -69,7 +69,7 @@ public class MetricsTracker : MonoBehaviour {
     private bool loadSessionData = false;
 
     public struct SessionInfo {
-        public float ID;
+        public long ID;
         public string Timestamp;
         public float Playtime;
         public int DataCount;
@@ -378,7 +378,8 @@ public class MetricsTracker : MonoBehaviour {
                         TrackData td;
                         td = new TrackData();
                         td.Name = strippedName;
-                        if (name.StartsWith("td_str_")) {
+                        // Bools come back as their "True" or "False" text.
+                        if (name.StartsWith("td_str_") || name.StartsWith("td_bol_")) {
                             td.Type = TrackingDataType.String;
                             td.StringData = MakeStringList(items);
                         } else if (name.StartsWith("td_int_")) {
@@ -443,9 +444,9 @@ public class MetricsTracker : MonoBehaviour {
                         si.Playtime = playtime;
                         si.Timestamp = Metrics.DecodeBase64(s[3]);
 
-                        // Struct equality compares every field, so the same session with changed
-                        // numbers is added again.
-                        if (!SessionsOnServerInfo.Contains(si)) {
+                        // Matched by ID, so a session whose numbers changed is not listed twice and
+                        // the list stays parallel to SessionData.
+                        if (!SessionsOnServerInfo.Exists(known => known.ID == sid)) {
                             SessionsOnServerInfo.Add(si);
                         }
                     }

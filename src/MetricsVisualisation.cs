@@ -9,7 +9,7 @@ using UnityEngine;
 public class MetricsVisualisation : MonoBehaviour {
 
     protected MetricsTracker mt;
-    public float[] TrackingSessions = new float[0];
+    public long[] TrackingSessions = new long[0];
     public bool[] SelectedTrackingSessions = new bool[0];
     public bool[] TrackingSessionsLoaded = new bool[0];
     public int[] TrackingSessionsDataCount = new int[0];
@@ -61,7 +61,7 @@ public class MetricsVisualisation : MonoBehaviour {
 
             //save current state
             int oldLength = TrackingSessions.Length;
-            float[] sess = new float[mt.SessionData.Count];
+            long[] sess = new long[mt.SessionData.Count];
             bool[] selSess = new bool[mt.SessionData.Count];
             bool[] loadedSess = new bool[mt.SessionData.Count];
             // Sized from the server list, not SessionData, so the two counts must match or the
@@ -87,7 +87,7 @@ public class MetricsVisualisation : MonoBehaviour {
 
             //insert new array items
             for (int i = oldLength; i < mt.SessionData.Count; i++) {
-                float sid = (float)mt.SessionData[i].id;
+                long sid = mt.SessionData[i].id;
                 sess[i] = sid;
                 // New sessions start unselected, so nothing is drawn until one is ticked.
                 selSess[i] = false;

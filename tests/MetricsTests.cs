@@ -113,6 +113,24 @@ public class MetricsTests : GameTest
     }
 
     [Fact]
+    public void AStripGetsSquareCellsAndACountOfNothingTheMinimumColour()
+    {
+        NewSession("Strip", new[] { "tdt", "0.1", "td_pos", "0_0_0" }, new[] { "tdt", "0.2", "td_pos", "12_0_2" });
+        MetricsDensityMap map = Editor("Strip");
+        map.SelectedTrackingSessions[0] = true;
+        map.RenderDensityMap();
+        Engine.Step();
+        Projector projector = GameObject.Find("Density Map").GetComponent<Projector>();
+        Texture2D texture = (Texture2D)projector.material.mainTexture;
+        Assert.Equal(2 * projector.orthographicSize, texture.height * map.MapResolution);
+        Assert.Equal(Color.red.ToString(), texture.GetPixel(12, 2).ToString());
+        map.dataType = MetricsDensityMap.DataType.Event;
+        map.RenderDensityMap();
+        Engine.Step();
+        Assert.Equal(Color.green.ToString(), ((Texture2D)projector.material.mainTexture).GetPixel(12, 2).ToString());
+    }
+
+    [Fact]
     public void TheHeatMapOfAnEventBrushesOnlyWhereItHappened()
     {
         NewSession("Heated",
@@ -156,5 +174,9 @@ public class MetricsTests : GameTest
         Assert.Contains(log, l => l.Contains("malformed data from server") && l.Contains("1_2"));
         Assert.Equal(new[] { 0.5f }, bad.TimeStamps);
         Assert.Equal(new Vector3(2, 2, 2), tracker.SessionData.Single(s => s.id == long.Parse(second)).Positions[1]);
+        Post("service", "track", "object", "Parsed", "sid", second, "tdt", "4.5", "td_pos", "3_3_3");
+        tracker.OrderTrackingData();
+        Engine.Step(2);
+        Assert.Equal(new[] { 1, 2 }, tracker.SessionsOnServerInfo.Select(s => s.DataCount).ToArray());
     }
 }

@@ -280,6 +280,13 @@ namespace UnityEngine
             if (obj) doomed.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
         }
 
+        /// <summary>Assets such as textures are only marked destroyed; scene objects go at once.</summary>
+        internal static void DestroyImmediate(Object obj)
+        {
+            if (obj is GameObject || obj is Component) DestroyNow(obj);
+            else if (obj) obj.destroyed = true;
+        }
+
         private static void DestroyNow(Object obj)
         {
             if (!obj) return;
