@@ -26,12 +26,12 @@ public class ButtonTriggerAnimation : MonoBehaviour
 
 	void OnMouseEnter()
 	{
-		(GetComponentInChildren<Projector>() as Projector).enabled = true;
+		GetComponentInChildren<Projector>().enabled = true;
 	}
 
 	void OnMouseExit()
 	{
-		(GetComponentInChildren<Projector>() as Projector).enabled = false;
+		GetComponentInChildren<Projector>().enabled = false;
 	}
 
 	void OnMouseUp()
@@ -44,7 +44,7 @@ public class ButtonTriggerAnimation : MonoBehaviour
 		}
 		else
 		{
-			audios = GameObject.Find("/Menu/Cans").audio as AudioSource;
+			audios = GameObject.Find("/Menu/Cans").audio;
 			audios.PlayOneShot(menuSound, 0.1f);
 		}
 		// Starting play mutes the main camera's audio.
@@ -56,7 +56,7 @@ public class ButtonTriggerAnimation : MonoBehaviour
 			
 		if (!language)
 		{
-			(Camera.mainCamera.GetComponent<Animation>() as Animation).Play(AnimationOnMainCamera);
+			Camera.mainCamera.GetComponent<Animation>().Play(AnimationOnMainCamera);
 		}
 		else if(language)
 		{

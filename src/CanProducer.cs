@@ -34,7 +34,7 @@ public class CanProducer : SwitchReceiverBase {
             int j=Random.Range(0,pieces.Length);
             // Each axis is offset by up to ±range. With range 0.1 the cans fall inside a box 0.2
             // units wide.
-            GameObject go2=(GameObject)Instantiate(pieces[j],magnet.transform.position+Vector3.up*range*Mathf.Lerp(-1,1,Random.value)+Vector3.left*range*Mathf.Lerp(-1,1,Random.value)+Vector3.forward*range*Mathf.Lerp(-1,1,Random.value),transform.rotation) as GameObject;
+            GameObject go2=(GameObject)Instantiate(pieces[j],magnet.transform.position+Vector3.up*range*Mathf.Lerp(-1,1,Random.value)+Vector3.left*range*Mathf.Lerp(-1,1,Random.value)+Vector3.forward*range*Mathf.Lerp(-1,1,Random.value),transform.rotation);
             go2.transform.localScale=scale;
         }
     }

@@ -353,7 +353,7 @@ public class DogAI : MonoBehaviour
 		else
 		{
 			// The integer Random.Range excludes 5, so the tired pause is 1 to 4 seconds.
-			state.SetState (DogBehaviour.IdleWalkImTired, (float)Random.Range (1, 5), true);
+			state.SetState (DogBehaviour.IdleWalkImTired, Random.Range (1, 5), true);
 		}
 	}
 

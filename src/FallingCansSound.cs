@@ -7,7 +7,7 @@ public class FallingCansSound : MonoBehaviour {
 	SoundRandomScript src;
 
 	void Start () {
-		src = this.gameObject.GetComponent<SoundRandomScript>() as SoundRandomScript;	
+		src = this.gameObject.GetComponent<SoundRandomScript>();	
 	}
 	
 	/// <summary>

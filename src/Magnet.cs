@@ -337,7 +337,7 @@ public class Magnet : MonoBehaviour {
 		float circleXPos = transform.position.x;
 		float circleYPos = transform.position.y + rotationHeightAdd;
 		float circleZPos = transform.position.z;
-		float angle = Mathf.PI/ (float) count * (float) i - rotationAngleAdd;
+		float angle = Mathf.PI/ count * i - rotationAngleAdd;
 		float tempX = circleRadius * Mathf.Cos(angle);
 		float tempZ = circleRadius * Mathf.Sin(angle);
 		
@@ -366,7 +366,7 @@ public class Magnet : MonoBehaviour {
 			rotationRadiusAdd = 0f;
 			rotationHeightAdd = 0f;
 		
-			int count = (int) stickingMetals.Count;
+			int count = stickingMetals.Count;
 			int quart = 0;			
 			for(int i=0; i < count; i++){
 				if (stickingMetals[i].GetComponent<Metal>().isDetached == false) {

@@ -23,7 +23,7 @@ public class SplashScreen : MonoBehaviour
 
 		if (Tex != null)
 		{
-			renderer.material.mainTexture = Tex as Texture;
+			renderer.material.mainTexture = Tex;
 			Tex.Play();
 		}
 
@@ -36,10 +36,10 @@ public class SplashScreen : MonoBehaviour
 	void OnGUI()
 	{
 		if (Tex != null)
-			GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), Tex as Texture);
+			GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), Tex);
 
 		if (StaticTex != null)
-			GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), StaticTex as Texture);
+			GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), StaticTex);
 
 		float progress = 0.0f;
 

@@ -42,7 +42,7 @@ public class Subs : MonoBehaviour {
 			GUIContent tempC = new GUIContent(s.Substring(s.Length / 2)); // Just grab 50% of the string.
 			// CommaSearchDistance controls the maximum difference between two lines. A mechanism to tell proportional (ok) fonts from monospace (not ok) fonts.
 			// All the CommaSearchDistance-based calculations would be unneccesary with a monospace font.
-			while (style.CalcSize(tempC).x * (1 + ((float)CommaSearchDistance / (float) maxTextLength)) > Screen.width)
+			while (style.CalcSize(tempC).x * (1 + ((float)CommaSearchDistance / maxTextLength)) > Screen.width)
 			{
 				style.fontSize--;
 				doubleHeight = true; // We can probably assume that if one line of text has been scaled down it's best to have a double height label area everywhere.
