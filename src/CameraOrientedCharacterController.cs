@@ -342,7 +342,7 @@ public class CameraOrientedCharacterController : MonoBehaviour {
             this.audio.clip = RespawnTheme;
             // The delay is given in samples, so seconds times the clip frequency is used: at 44100
             // Hz this is a 1 s delay of 44100 samples.
-            this.audio.Play((ulong)(1 * audio.clip.frequency));
+            this.audio.Play((ulong)audio.clip.frequency);
             if (metWitch) {
                 magnetController.InitiallyCharged = true;
             }

@@ -550,20 +550,16 @@ public class Magnet : MonoBehaviour {
 						Ray attractorRay = new Ray(metalsInRange[i].transform.position, metalToAttractor.normalized);
 						RaycastHit attractorRayHit = new RaycastHit();
 						
-						float releasingDegrees = stickingRadius;
-						
 						bool attached = false;
 						
 						// Casts up to 10 rays of length stickingRadius toward the attractor. A hit
 						// on any layer other than Body or StickingMetal restarts the ray 0.01 past
 						// that point. A miss leaves the metal to be attracted this step.
 						for (int magRayAttempts = 0; magRayAttempts < 10; magRayAttempts++) {
-							if (Physics.Raycast (attractorRay, out attractorRayHit, releasingDegrees)) {
+							if (Physics.Raycast (attractorRay, out attractorRayHit, stickingRadius)) {
 								if ((attractorRayHit.collider.gameObject.layer == LayerMask.NameToLayer("Body"))
 								|| (attractorRayHit.collider.gameObject.layer == LayerMask.NameToLayer("StickingMetal"))) {
 									if ((int)charMass >= (int)metalInRange.requiredMass) {
-										Vector3 stickingPosition = attractorRayHit.point;
-										
 										//if not already stuck to player, add to current metals attached, so we can release them all at once
 										if(!(stickingMetals.Contains(metalsInRange[i]))){
 											mass += metalInRange.mass;
@@ -649,7 +645,6 @@ public class Magnet : MonoBehaviour {
 				mass -= draggingMetals[i].GetComponent<Metal>().mass;
 			}
 			for(int i=0; i < stickingMetals.Count; i++){
-				Vector3 tempPos = transform.position;
 				stickingMetals[i].GetComponent<Metal>().Detach(magnetDetachDelay);
 				mass -= stickingMetals[i].GetComponent<Metal>().mass;
 				Vector3 tempForceVec = (stickingMetals[i].position - transform.position).normalized;

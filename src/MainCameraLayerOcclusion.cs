@@ -18,10 +18,8 @@ public class MainCameraLayerOcclusion : MonoBehaviour
 	{
 		// Every layer starts at 500. Index i is Unity layer i, and spherical culling measures each
 		// distance from the camera position.
-		float temp = 500;
-		
 		float[] distances = new float[32];
-		for(int i = 0; i < 32; i++){ distances[i] = temp;}
+		for(int i = 0; i < 32; i++){ distances[i] = 500;}
 		distances[0] = Default;
 		distances[10] = Metal;
 		distances[12] = Obstacles;

@@ -255,7 +255,7 @@ public class MetricsTracker : MonoBehaviour {
     public void StoreValue(string variableName, string variableValue) {
         // The prefixes are the type tags the server echoes back as td_str_, td_flt_, td_int_ or
         // td_vec_, which EvaluateWWWObjectData uses to pick a parser.
-        Store("str_" + variableName, variableValue.ToString());
+        Store("str_" + variableName, variableValue);
     }
 
     public void StoreValue(string variableName, float variableValue) {
@@ -338,7 +338,7 @@ public class MetricsTracker : MonoBehaviour {
     private void EvaluateWWWObjectData() {
         // Response is rows separated by ';', each a name followed by comma-separated base64
         // values.
-        string[] rows = wwwObjectData.text.Split((";")[0]);
+        string[] rows = wwwObjectData.text.Split(';');
 
         TrackDataSession tds;
         tds = new TrackDataSession();
@@ -348,7 +348,7 @@ public class MetricsTracker : MonoBehaviour {
         for (int i = 1; i < rows.Length; i++) {
 
             if (rows[i] != string.Empty) {
-                string[] items = rows[i].Split((",")[0]);
+                string[] items = rows[i].Split(',');
 
                 if (items.Length > 0) {
 
@@ -418,10 +418,10 @@ public class MetricsTracker : MonoBehaviour {
         Debug.Log("Metrics: received object sessions list: " + wwwSessionList.text);
 
         // Entries are comma separated, each id:count:playtime:base64 timestamp.
-        string[] sessions = wwwSessionList.text.Split((",")[0]);
+        string[] sessions = wwwSessionList.text.Split(',');
 
         for (int i = 0; i < sessions.Length; i++) {
-            string[] s = sessions[i].Split((":")[0]);
+            string[] s = sessions[i].Split(':');
             string sessionString = s[0];
             if (sessionString != string.Empty) {
                 long sid = -1;
@@ -519,7 +519,7 @@ public class MetricsTracker : MonoBehaviour {
             Vector3 value = Vector3.zero;
             // Empty entries become Vector3.zero without a warning.
             if (base64 != string.Empty) {
-                string[] xyz = base64.Split(("_")[0]);
+                string[] xyz = base64.Split('_');
                 if (xyz.Length == 3) {
                     float x;
                     if (!float.TryParse(xyz[0], out x)) {

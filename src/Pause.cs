@@ -158,7 +158,6 @@ public class Pause : MonoBehaviour {
 				// Time scale must be restored before loading, otherwise the next scene or the fade
 				// would run with time stopped.
 				Time.timeScale = this.timeScale;
-				Time.timeScale = this.timeScale;
 				GameObject respawn = GameObject.FindGameObjectWithTag("RespawnManager");
 				if (respawn != null)
 				{

@@ -92,15 +92,12 @@ public class RespawnManager : MonoBehaviour
                 sister.SetActiveRecursively(false);
             }
 
-            sister = null;
-            
             sister = GameObject.Find("WitchScene");
             if (sister != null)
             {
                 sister.SetActiveRecursively(false);
             }
 
-            sister = null;
 			sister = GameObject.Find("FallingContainerActivator");
 			if(sister != null)
 			{
@@ -138,7 +135,7 @@ public class RespawnManager : MonoBehaviour
 				this.audio.clip = respawTheme;
 				// Delays the theme by clip.frequency samples, about one second, e.g. 44100 samples
 				// for a 44.1 kHz clip.
-				this.audio.Play(((ulong)(1.0f*audio.clip.frequency)));
+				this.audio.Play((ulong)audio.clip.frequency);
 			}
 		
 			

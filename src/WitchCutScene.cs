@@ -1,9 +1,5 @@
-#region
-
 using System.Collections;
 using UnityEngine;
-
-#endregion
 
 /// <summary>
 /// Cutscene state machine driven from Update. Coroutines advance it by setting state or flags after
@@ -200,8 +196,6 @@ public class WitchCutScene : MonoBehaviour
         }
         else if (state == witchSceneState.boyCloseUp)
         {
-            var witchToPlayer = Witch.position - player.transform.position;
-            var witchToGirl = Witch.position - female.position;
             player.transform.LookAt(Witch.transform.position);
             female.transform.LookAt(Witch.transform.position);
 
