@@ -224,22 +224,22 @@ public class CameraOrientedCharacterController : MonoBehaviour {
                 case CauseOfDeath.Metal:
                     sound.audio = DeadByMetal;
                     sound.subs.Add(new Subtitle(23, 0.0f));
-                    manager.AddClipToQueWidthDelay(sound, narrationDelay);
+                    manager.AddClipToQueWithDelay(sound, narrationDelay);
                     break;
                 case CauseOfDeath.Dog:
                     sound.audio = DeadByDog;
                     sound.subs.Add(new Subtitle(24, 0.0f));
-                    manager.AddClipToQueWidthDelay(sound, narrationDelay);
+                    manager.AddClipToQueWithDelay(sound, narrationDelay);
                     break;
                 case CauseOfDeath.KillMachine:
                     sound.audio = DeadByKillMachine;
                     sound.subs.Add(new Subtitle(26, 0.0f));
-                    manager.AddClipToQueWidthDelay(sound, narrationDelay);
+                    manager.AddClipToQueWithDelay(sound, narrationDelay);
                     break;
                 case CauseOfDeath.Fence:
                     sound.audio = DeadByFence;
                     sound.subs.Add(new Subtitle(25, 0.0f));
-                    manager.AddClipToQueWidthDelay(sound, narrationDelay);
+                    manager.AddClipToQueWithDelay(sound, narrationDelay);
                     break;
                 default:
                     break;
@@ -270,7 +270,7 @@ public class CameraOrientedCharacterController : MonoBehaviour {
         }
         set {
            
-            // transition to stahantie beznej beha
+            // transition to demagnetized running
             if (value == true && value!= isDemag && _state.isState(CharacterState.Running)) {
                 float mult = runMaxAnimationSpeed;
                 if (magnetController.charMass == InterpretedMass.medium) {
@@ -286,7 +286,7 @@ public class CameraOrientedCharacterController : MonoBehaviour {
             isDemag = value; 
         }
     }
-    void mouseMouvements() {
+    void mouseMovements() {
         if (isControllable) {
             // Mouse X turns the forward vector about the vertical axis by the axis value times the
             // sensitivity, in degrees, each frame.
@@ -357,7 +357,7 @@ public class CameraOrientedCharacterController : MonoBehaviour {
             this.transform.position = lastCheckPoint + lastCheckPoint_offset;
         }
 
-        mouseMouvements();
+        mouseMovements();
 
         if(!isAlive) {
             // From this point on in the frame, input axes read zero while dead, so movement input
@@ -464,16 +464,16 @@ public class CameraOrientedCharacterController : MonoBehaviour {
                     _animation.CrossFade(danceAnimation.name);
                     break;
                 case CharacterState.Walking:
-                    float descreaseingWalkSpeed = walkMaxAnimationSpeed;
+                    float decreasingWalkSpeed = walkMaxAnimationSpeed;
                     if (magnetController.charMass == InterpretedMass.medium) {
-                        descreaseingWalkSpeed *= mediumWalkSpeedReduction;
+                        decreasingWalkSpeed *= mediumWalkSpeedReduction;
                     }
                     if (magnetController.charMass == InterpretedMass.heavy) {
-                        descreaseingWalkSpeed *= heavyWalkSpeedReduction;
+                        decreasingWalkSpeed *= heavyWalkSpeedReduction;
                     }
                     // Animation speed follows actual speed but is capped by mass. The walk cap is
                     // 0.75 when light, 0.6 at medium (× 0.8) and 0.45 when heavy (× 0.6).
-                    _animation[walkAnimation.name].speed = Mathf.Clamp(controller.velocity.magnitude, 0.0f, descreaseingWalkSpeed );
+                    _animation[walkAnimation.name].speed = Mathf.Clamp(controller.velocity.magnitude, 0.0f, decreasingWalkSpeed );
                     if (isDemag && gameObject.GetComponentInChildren<Magnet>().InitiallyCharged) {
                         _animation.CrossFade(walkAnimation.name);
                     } else {
@@ -516,8 +516,8 @@ public class CameraOrientedCharacterController : MonoBehaviour {
                 case CharacterState.DebugRunning:
                     // The cap scales with the debug speed: 1.0 × 10 / 6 is about 1.67. runSpeed
                     // must be non-zero.
-                    float descreaseRunSpeed = runMaxAnimationSpeed * debugRunSpeed / runSpeed;
-                    _animation[runAnimation.name].speed = Mathf.Clamp(controller.velocity.magnitude, 0.0f, descreaseRunSpeed);
+                    float debugRunAnimationSpeed = runMaxAnimationSpeed * debugRunSpeed / runSpeed;
+                    _animation[runAnimation.name].speed = Mathf.Clamp(controller.velocity.magnitude, 0.0f, debugRunAnimationSpeed);
                     if (isDemag && gameObject.GetComponentInChildren<Magnet>().InitiallyCharged) {
                         _animation.CrossFade(runAnimation.name);
                     } else {

@@ -610,12 +610,12 @@ public class DogAI : MonoBehaviour
 		// Finds the nearest metal. An empty array leaves index -1 and the dog falls back to Alert.
 		// Items 10,000,000 or more away are never picked.
 		int index = -1;
-		float minDir = 10000000;
+		float minDistance = 10000000;
 		for (int i=0; i<metalsToChase.Length; i++)
 		{
-			if ((transform.position - metalsToChase[i].position).magnitude < minDir)
+			if ((transform.position - metalsToChase[i].position).magnitude < minDistance)
 			{
-				minDir = (transform.position - metalsToChase[i].position).magnitude;
+				minDistance = (transform.position - metalsToChase[i].position).magnitude;
 				index = i;
 			}
 		}

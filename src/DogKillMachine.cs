@@ -17,13 +17,13 @@ public class DogKillMachine : MonoBehaviour
 	{
 	}
 
-	void OnTriggerEnter (Collider kill)
+	void OnTriggerEnter (Collider other)
 	{
-		Health thing = kill.gameObject.GetComponent<Health4Player> ();
-		if (thing != null)
+		Health health = other.gameObject.GetComponent<Health4Player> ();
+		if (health != null)
 		{
 			// Twice the maximum makes the hit deadly whatever health is left.
-			thing.Interact (-thing.Max * 2, gameObject, CauseOfDeath.Dog);
+			health.Interact (-health.Max * 2, gameObject, CauseOfDeath.Dog);
 		}
 	}
 }

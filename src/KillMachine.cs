@@ -15,9 +15,9 @@ public class KillMachine : MonoBehaviour
 	
 	}
 	
-	void OnTriggerEnter(Collider kill)
+	void OnTriggerEnter(Collider other)
 	{
-		Health health = kill.gameObject.GetComponent<Health>();
+		Health health = other.gameObject.GetComponent<Health>();
 		if (health != null)
 		{
 			// Applies twice the maximum health as damage, so any target dies whatever its current

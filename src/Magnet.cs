@@ -219,7 +219,7 @@ public class Magnet : MonoBehaviour {
 					&& (Input.GetButtonUp("Explode") || Input.GetAxis("Explode") == 0)) {
 					// Letting go before explodeDelay ends cancels the pending shockwave. The name
 					// string works here because the coroutine was started by name.
-					StopCoroutine("DelaydMagnetExplode");
+					StopCoroutine("DelayedMagnetExplode");
 					Charge();
 					deCharging=false;
 				}
@@ -258,15 +258,15 @@ public class Magnet : MonoBehaviour {
 			}
 			
 			// Swaps the hair meshes by their exact object names, so renaming them breaks the swap.
-			MeshRenderer[] hat = player.GetComponentsInChildren<MeshRenderer>();
-			foreach(MeshRenderer hatpiece in hat){
-				if(hatpiece.gameObject.name.Equals("Player_Character_Male:Hair_Demagnetized")){
-					hatpiece.enabled = true;
+			MeshRenderer[] hair = player.GetComponentsInChildren<MeshRenderer>();
+			foreach(MeshRenderer hairPiece in hair){
+				if(hairPiece.gameObject.name.Equals("Player_Character_Male:Hair_Demagnetized")){
+					hairPiece.enabled = true;
 					continue;
 				}
 					
-				else if(hatpiece.gameObject.name.Equals("Player_Character_Male:Hair_Magnetized")){
-					hatpiece.enabled = false;
+				else if(hairPiece.gameObject.name.Equals("Player_Character_Male:Hair_Magnetized")){
+					hairPiece.enabled = false;
 				}
 			}
 		} else{
@@ -275,15 +275,15 @@ public class Magnet : MonoBehaviour {
 				currentDischargePower = dischargePower;
 			}
 			
-			MeshRenderer[] hat = player.GetComponentsInChildren<MeshRenderer>();
-			foreach(MeshRenderer hatpiece in hat){
-				if(hatpiece.gameObject.name.Equals("Player_Character_Male:Hair_Demagnetized")){
-					hatpiece.enabled = false;
+			MeshRenderer[] hair = player.GetComponentsInChildren<MeshRenderer>();
+			foreach(MeshRenderer hairPiece in hair){
+				if(hairPiece.gameObject.name.Equals("Player_Character_Male:Hair_Demagnetized")){
+					hairPiece.enabled = false;
 					continue;
 				}
 					
-				else if(hatpiece.gameObject.name.Equals("Player_Character_Male:Hair_Magnetized")){
-					hatpiece.enabled = true;
+				else if(hairPiece.gameObject.name.Equals("Player_Character_Male:Hair_Magnetized")){
+					hairPiece.enabled = true;
 				}
 			}
 		}
@@ -540,7 +540,7 @@ public class Magnet : MonoBehaviour {
 							}
 							metalsInRange.RemoveAt(i--);		//remove from current list so we don't drag it again
 	
-							metalInRange.AttatchDrag(this.transform, isTornado);
+							metalInRange.AttachDrag(this.transform, isTornado);
 						} else {
 							//if magnet can move it along the ground
 							Vector3 moveMetal = (metalToAttractor.normalized * dragSpeed * Time.fixedDeltaTime);
@@ -573,7 +573,7 @@ public class Magnet : MonoBehaviour {
 										
 										attached = true;
 										
-										metalInRange.Attatch (attractorRayHit.point, metalToAttractor.normalized, attractorRayHit.transform, isTornado);
+										metalInRange.Attach (attractorRayHit.point, metalToAttractor.normalized, attractorRayHit.transform, isTornado);
 										
 										break; //got it to stick to the body, now break the ray loop
 									} else {
@@ -625,7 +625,7 @@ public class Magnet : MonoBehaviour {
 	/// force suppresses the shockwave broadcast only. Dogs get the stuck metals before the lists
 	/// are cleared.
 	/// </summary>
-	IEnumerator DelaydMagnetExplode(bool force){
+	IEnumerator DelayedMagnetExplode(bool force){
 		
 		yield return new WaitForSeconds(explodeDelay);
 		
@@ -636,9 +636,9 @@ public class Magnet : MonoBehaviour {
 		if (!force) this.gameObject.BroadcastMessage("PlayShockWave", SendMessageOptions.DontRequireReceiver);
 		
 		DisCharge();
-			GameObject[] temp = GameObject.FindGameObjectsWithTag("Dog");
-			for(int i=0;i<temp.Length;i++){
-				temp[i].SendMessage("PlayerDischarging", stickingMetals.ToArray(),SendMessageOptions.DontRequireReceiver);
+			GameObject[] dogs = GameObject.FindGameObjectsWithTag("Dog");
+			for(int i=0;i<dogs.Length;i++){
+				dogs[i].SendMessage("PlayerDischarging", stickingMetals.ToArray(),SendMessageOptions.DontRequireReceiver);
 			}
 			for(int i=0; i < draggingMetals.Count; i++){
 				draggingMetals[i].GetComponent<Metal>().Detach(magnetDetachDelay);
@@ -693,7 +693,7 @@ public class Magnet : MonoBehaviour {
 		if (force || canDischarge()) {
 			deCharging = true;
 			isCharged = false;
-			StartCoroutine("DelaydMagnetExplode", force);
+			StartCoroutine("DelayedMagnetExplode", force);
 			
 		}
 	}

@@ -100,9 +100,9 @@ public class Metal : MonoBehaviour {
 				}//fade the glow out
 			}
 
-			SoundRandomScript audioSource = this.GetComponent<SoundRandomScript>();
+			SoundRandomScript soundScript = this.GetComponent<SoundRandomScript>();
 			
-			if(audioSource != null)
+			if(soundScript != null)
 			{
 				// With SoundRandomScript on this object, component 0 holds attract sounds and
 				// component 1 holds shake sounds.
@@ -269,7 +269,7 @@ public class Metal : MonoBehaviour {
 			}
 		}
 	}
-	public void Attatch(Vector3 pos, Vector3 dir, Transform parent, bool tornado) //magnet will attach metal to mage
+	public void Attach(Vector3 pos, Vector3 dir, Transform parent, bool tornado) //magnet will attach metal to mage
 	{
 		if (GetComponent<TrailRenderer>() != null)
 		{
@@ -292,7 +292,7 @@ public class Metal : MonoBehaviour {
 			playerHealth.Interact(-damage, gameObject, CauseOfDeath.Metal);
 		}
 	}
-	public void AttatchDrag(Transform parent, bool tornado) 
+	public void AttachDrag(Transform parent, bool tornado) 
 	{
 		gameObject.layer = LayerMask.NameToLayer("AlmostMetal");
 		dragging = true;

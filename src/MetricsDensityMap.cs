@@ -70,12 +70,10 @@ public class MetricsDensityMap : MetricsVisualisation {
             for (int j = 0; j < HeatRadius+1; j++) {
                 float dist_x = Mathf.Pow(i, 2);
                 float dist_y = Mathf.Pow(j, 2);
-                // This is sigma squared despite the name; the exponent and normalisation below
-                // both expect the squared value.
-                float sigma = Mathf.Pow(HeatSpotIntensity, 2);
+                float sigmaSquared = Mathf.Pow(HeatSpotIntensity, 2);
 
-                float exponent = -((dist_x + dist_y) / (2f * sigma));
-                float cellValue = 1 / (2 * Mathf.PI * sigma) * Mathf.Pow(2.71828f, exponent);
+                float exponent = -((dist_x + dist_y) / (2f * sigmaSquared));
+                float cellValue = 1 / (2 * Mathf.PI * sigmaSquared) * Mathf.Pow(2.71828f, exponent);
 
                 gaussianMap[i + HeatRadius, j + HeatRadius] = cellValue;
                 gaussianMap[i + HeatRadius, HeatRadius - j] = cellValue;
@@ -194,13 +192,13 @@ public class MetricsDensityMap : MetricsVisualisation {
                 }
 
                 // Cell counts over the bounds, the maximum's own cell included, e.g. a 10-unit span at
-                // resolution 1 gives 11 cells, rounded up to 16 by correctNumber.
+                // resolution 1 gives 11 cells, rounded up to 16 by nextPowerOfTwo.
                 xLength = Mathf.FloorToInt((xMax - xMin) / MapResolution) + 1;
                 yLength = Mathf.FloorToInt((yMax - yMin) / MapResolution) + 1;
                 zLength = Mathf.FloorToInt((zMax - zMin) / MapResolution) + 1;
-                xLength = correctNumber(xLength);
-                yLength = correctNumber(yLength);
-                zLength = correctNumber(zLength);
+                xLength = nextPowerOfTwo(xLength);
+                yLength = nextPowerOfTwo(yLength);
+                zLength = nextPowerOfTwo(zLength);
                 // The projection is square, so the grid is too: each cell covers MapResolution along
                 // x and z alike.
                 xLength = zLength = Mathf.Max(xLength, zLength);
@@ -336,7 +334,7 @@ public class MetricsDensityMap : MetricsVisualisation {
     /// Smallest power of two that is at least num, with a minimum of 2; e.g. 10 gives 16 and 0
     /// gives 2.
     /// </summary>
-    private int correctNumber(int num) {
+    private int nextPowerOfTwo(int num) {
         int p2 = 2;
         while (p2 < num) {
             p2 += p2;

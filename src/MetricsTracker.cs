@@ -515,11 +515,11 @@ public class MetricsTracker : MonoBehaviour {
         string errors = string.Empty;
         Vector3[] output = new Vector3[items.Length - 1];
         for (int i = 0; i < output.Length; i++) {
-            string base64 = Metrics.DecodeBase64(items[i+1]);
+            string decoded = Metrics.DecodeBase64(items[i+1]);
             Vector3 value = Vector3.zero;
             // Empty entries become Vector3.zero without a warning.
-            if (base64 != string.Empty) {
-                string[] xyz = base64.Split('_');
+            if (decoded != string.Empty) {
+                string[] xyz = decoded.Split('_');
                 if (xyz.Length == 3) {
                     float x;
                     if (!float.TryParse(xyz[0], out x)) {
@@ -537,7 +537,7 @@ public class MetricsTracker : MonoBehaviour {
                     value = new Vector3(x, y, z);
                 } else {
                     hasErrors = true;
-                    errors += base64;
+                    errors += decoded;
                 }
                 
             }

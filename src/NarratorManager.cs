@@ -78,7 +78,7 @@ public class NarratorManager: MonoBehaviour {
             que.Add(nar);
     }
     
-    public void AddClipToQueWidthDelay(Narration nar, float delay)
+    public void AddClipToQueWithDelay(Narration nar, float delay)
     {
         StartCoroutine(delayedAddClip(nar, delay));
     }

@@ -6,11 +6,11 @@ public class SetInitiallyCharged : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
-		GameObject MyMagnet = GameObject.FindGameObjectWithTag("Player");
+		GameObject player = GameObject.FindGameObjectWithTag("Player");
 		// An object tagged Player with a Magnet in its children must exist when this runs.
-		Magnet CharMag = MyMagnet.GetComponentInChildren<Magnet>();
+		Magnet magnet = player.GetComponentInChildren<Magnet>();
 		
-		CharMag.InitiallyCharged = charge;
+		magnet.InitiallyCharged = charge;
 
 	}
 	

@@ -54,18 +54,18 @@ public class ShockWave : MonoBehaviour
 	 	// outer wave stuff
 		
 		if (isPlaying){
-			float ss = 0;
+			float size = 0;
 			t = (Time.time - startTime) / lifeTime;
            // Mathf.Lerp clamps t, so with stayWhileDemagnetized the size holds at endSize.
-           // Otherwise ss stays 0 and the wave collapses.
+           // Otherwise size stays 0 and the wave collapses.
            if (t > 1.0f && !stayWhileDemagnetized){
 				isPlaying = false;
 		   }	
 			else {
-           		ss = Mathf.Lerp(0.0f, endSize, t);
+           		size = Mathf.Lerp(0.0f, endSize, t);
 			}	
         	// Height is squashed to 70%: endSize 5 gives (5, 3.5, 5).
-        	transform.localScale = new Vector3 (ss, ss * 0.7f, ss);
+        	transform.localScale = new Vector3 (size, size * 0.7f, size);
 			
 			// stop the outer wave and hide when specified look
 			if (!stayWhileDemagnetized){
@@ -120,9 +120,9 @@ public class ShockWave : MonoBehaviour
 			t = (Time.time - fadeOutStart) / fadeOutTime; //the time it takes to fade out
 			if (t > 0.0f){
 				
-				shockwaveSound srcClip = gameObject.GetComponent<shockwaveSound>();
-        			if (srcClip != null){  
-            			srcClip.enabled = false;
+				shockwaveSound sound = gameObject.GetComponent<shockwaveSound>();
+        			if (sound != null){  
+            			sound.enabled = false;
 		        }
 		
 				float alpha = Mathf.Lerp(startAlpha, 0.0f, t);
@@ -168,12 +168,12 @@ public class ShockWave : MonoBehaviour
 		}
 		
 		//turn on shockwave sound when spawning new shockwaves
-		shockwaveSound srcClip = gameObject.GetComponent<shockwaveSound>();
-        if (srcClip != null){  
-            srcClip.enabled = true;
+		shockwaveSound sound = gameObject.GetComponent<shockwaveSound>();
+        if (sound != null){  
+            sound.enabled = true;
 		}
 		
-		if (srcClip != null && srcClip.enabled){
+		if (sound != null && sound.enabled){
 			//hacky
 			StartCoroutine("StopSound");
 		}
@@ -184,10 +184,10 @@ public class ShockWave : MonoBehaviour
 		
         // The shockwave sound is enabled for only 0.1 s after each spawn.
         yield return new WaitForSeconds(0.1f);
-        shockwaveSound srcClip = gameObject.GetComponent<shockwaveSound>();  
+        shockwaveSound sound = gameObject.GetComponent<shockwaveSound>();  
         
-		if (srcClip != null && srcClip.enabled){
-			srcClip.enabled = false;
+		if (sound != null && sound.enabled){
+			sound.enabled = false;
 		}
     }
     //END_hacky

@@ -14,7 +14,7 @@ public class SplashScreen : MonoBehaviour
 	public Texture load;
 	public bool loadMenu;
 	private float timeout;
-	private bool trigged;
+	private bool triggered;
 
 	void Start()
 	{
@@ -54,11 +54,11 @@ public class SplashScreen : MonoBehaviour
 		if (progress != 1.0f)
 			GUI.DrawTexture(new Rect(0, Screen.height - 6, Screen.width * progress, 6), load);
 
-		// trigged makes this fire only once; a scene not yet fully streamed at timeout is loaded
+		// triggered makes this fire only once; a scene not yet fully streamed at timeout is loaded
 		// once it is.
-		if (timeout < Time.time && !trigged && progress == 1.0f)
+		if (timeout < Time.time && !triggered && progress == 1.0f)
 		{
-			trigged = true;
+			triggered = true;
 			if(loadMenu)
 			{
 				if (Application.GetStreamProgressForLevel("10_InitialMenu") == 1.0f)

@@ -134,20 +134,20 @@ public class WitchCutScene : MonoBehaviour
                 player.GetComponent<NavMeshAgent>().enabled = false;
             else if (!player.GetComponent<NavMeshAgent>().enabled)
             {
-                var playerToTab = trolley.position - player.transform.position;
+                var playerToTrolley = trolley.position - player.transform.position;
                 // Keeping the current forward.y limits the turn to the horizontal plane. At 0.03
                 // rad (about 1.7 degrees) per frame, a 90 degree turn takes about 52 frames.
-                playerToTab = new Vector3(playerToTab.x, player.transform.forward.y, playerToTab.z);
+                playerToTrolley = new Vector3(playerToTrolley.x, player.transform.forward.y, playerToTrolley.z);
                 player.transform.forward =
-                    Vector3.RotateTowards(player.transform.forward, playerToTab, 0.03f, 0.03f);
+                    Vector3.RotateTowards(player.transform.forward, playerToTrolley, 0.03f, 0.03f);
             }
 
             if (female.GetComponent<NavMeshAgent>().remainingDistance <= 0.01f)
             {
-                var femaleToTab = trolley.position - female.transform.position;
-                femaleToTab = new Vector3(femaleToTab.x, female.transform.forward.y, femaleToTab.z);
+                var femaleToTrolley = trolley.position - female.transform.position;
+                femaleToTrolley = new Vector3(femaleToTrolley.x, female.transform.forward.y, femaleToTrolley.z);
                 female.transform.forward =
-                    Vector3.RotateTowards(female.transform.forward, femaleToTab, 0.03f, 0.03f);
+                    Vector3.RotateTowards(female.transform.forward, femaleToTrolley, 0.03f, 0.03f);
             }
         }
         else if (state == witchSceneState.witchWalking
@@ -266,7 +266,7 @@ public class WitchCutScene : MonoBehaviour
 
             player.transform.LookAt(Witch.transform.position);
 
-            // Ends the walk started at line 300. helperPos then holds the boy's position from
+            // Ends the walk started below, after the pull. helperPos then holds the boy's position from
             // before that walk, so he is pushed back there while the witch curses.
             if (player.GetComponent<NavMeshAgent>().enabled
                 && player.GetComponent<NavMeshAgent>().remainingDistance <= 0.1f)
@@ -283,13 +283,13 @@ public class WitchCutScene : MonoBehaviour
             // fps that is about 0.017 per frame, so 2 units take about 2 s.
             if (!witchGrappingDone)
             {
-                var temp = female.position +
+                var nextPos = female.position +
                            (carriedGirl.FindChild("carriedGirlPos").position - female.position).normalized * suckSpeed *
                            Time.deltaTime;
                 // A larger distance than last frame means the step overshot. Either that or
                 // arriving within 0.01 snaps her to the point and swaps in the carried model.
-                if (lastMagnitude < (carriedGirl.FindChild("carriedGirlPos").position - temp).magnitude ||
-                    (carriedGirl.FindChild("carriedGirlPos").position - temp).magnitude < 0.01f)
+                if (lastMagnitude < (carriedGirl.FindChild("carriedGirlPos").position - nextPos).magnitude ||
+                    (carriedGirl.FindChild("carriedGirlPos").position - nextPos).magnitude < 0.01f)
                 {
                     female.position = carriedGirl.FindChild("carriedGirlPos").position;
                     female.gameObject.SetActiveRecursively(false);
@@ -300,8 +300,8 @@ public class WitchCutScene : MonoBehaviour
                 }
                 else
                 {
-                    female.position = temp;
-                    lastMagnitude = (carriedGirl.FindChild("carriedGirlPos").position - temp).magnitude;
+                    female.position = nextPos;
+                    lastMagnitude = (carriedGirl.FindChild("carriedGirlPos").position - nextPos).magnitude;
                 }
                 female.forward = Vector3.RotateTowards(female.forward, (female.position - Witch.position).normalized,
                     0.03f, 0.03f);

@@ -3,7 +3,7 @@ using UnityEngine;
 public class fenger : MonoBehaviour {
 
 	public GameObject prefab;
-	private GameObject sounds; //this is the shockwave object
+	private GameObject shockwave; //this is the shockwave object
 
 	// Use this for initialization
 	void Start () {
@@ -20,17 +20,17 @@ public class fenger : MonoBehaviour {
 
 
 		// A destroyed object compares equal to null in Unity, so after w a new one can spawn.
-		if (sounds == null){
-			sounds = (GameObject) Instantiate(prefab, transform.position, Quaternion.identity);
-			sounds.transform.parent = gameObject.transform;//sticks to character by making child of character
-			sounds.transform.rotation = gameObject.transform.rotation;//shockwave will be aligned with character and not static
+		if (shockwave == null){
+			shockwave = (GameObject) Instantiate(prefab, transform.position, Quaternion.identity);
+			shockwave.transform.parent = gameObject.transform;//sticks to character by making child of character
+			shockwave.transform.rotation = gameObject.transform.rotation;//shockwave will be aligned with character and not static
 		}
 	}
 	}
 	}
 	}
-		if (sounds != null && Input.GetKey ("w")){
-			Destroy (sounds.gameObject);//destroys shockwave to "disable" it.
+		if (shockwave != null && Input.GetKey ("w")){
+			Destroy (shockwave.gameObject);//destroys shockwave to "disable" it.
 		}
 	}
 }

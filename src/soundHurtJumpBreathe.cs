@@ -68,9 +68,9 @@ public class soundHurtJumpBreathe : MonoBehaviour
 		// the charge stays in range.
 		if (!audio.isPlaying){
 		
-			GameObject mag = GameObject.Find("/PlayerCharacter");
+			GameObject player = GameObject.Find("/PlayerCharacter");
 		
-			if (mag.GetComponentInChildren<Magnet>().InitiallyCharged){
+			if (player.GetComponentInChildren<Magnet>().InitiallyCharged){
 				int randomval = Random.Range(0, soundsBreathe.Length);
 			
 				randomVolVals = Random.Range(volumeMin, volumeMax);
@@ -105,12 +105,12 @@ public class soundHurtJumpBreathe : MonoBehaviour
 				audio.volume = (priorityScript.PrioritizedVolume)*volumeMaster*(volumesBreathe[i] + randomVolVals);
 		}
 		
-		GameObject MyMagnet = GameObject.FindGameObjectWithTag("Player");
-			Magnet CharMag = MyMagnet.GetComponentInChildren<Magnet>();
+		GameObject player = GameObject.FindGameObjectWithTag("Player");
+			Magnet magnet = player.GetComponentInChildren<Magnet>();
 			
 			// Both bounds are inclusive, so breathing is tried only while the charge is from 20 to
 			// 25.
-			if (CharMag.currentDischargePower <= 25 && CharMag.currentDischargePower >= 20){
+			if (magnet.currentDischargePower <= 25 && magnet.currentDischargePower >= 20){
 				PlaySoundBreathe();
 			}
 		
