@@ -5,7 +5,7 @@ public class CanProducer : SwitchReceiverBase {
     public int numberOfPieces;
     public CraneMagnet magnet;
     public float range=0.1f;
-    public Vector3 scale=new Vector3 (1,1,1);
+    public Vector3 scale=Vector3.one;
 	// Use this for initialization
 	override protected void Start () {
         base.Start();

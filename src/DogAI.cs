@@ -207,7 +207,7 @@ public class DogAI : MonoBehaviour
 	void TryToSpotPlayer ()
 	{
 		// Aims one unit above the player's pivot so the ray does not graze the floor.
-		Vector3 playerDir = player.position + new Vector3 (0, 1, 0) - transform.position;
+		Vector3 playerDir = player.position + Vector3.up - transform.position;
 		// The angle is measured on the XZ plane only; veiwingAngle 180 means 90 degrees to either
 		// side.
 		float angleToPlayer = Vector2.Angle (new Vector2 (playerDir.x, playerDir.z), new Vector2 (transform.forward.x, transform.forward.z));
@@ -287,7 +287,7 @@ public class DogAI : MonoBehaviour
 	void StartIdleWalk ()
 	{
 		agent.Resume ();
-		Quaternion rot = Quaternion.AngleAxis (Mathf.Lerp (0, 360, Random.value), new Vector3 (0, 1, 0));
+		Quaternion rot = Quaternion.AngleAxis (Mathf.Lerp (0, 360, Random.value), Vector3.up);
 		float dist = 0;
 		// A negative chainLength means the dog is treated as unchained even if a pole is set.
 		if (pole == null || chainLength < 0)
@@ -301,7 +301,7 @@ public class DogAI : MonoBehaviour
 			// A chained dog picks its point within chainLength of the pole, at a random bearing
 			// from world +Z.
 			dist = Mathf.Lerp (0, chainLength, Random.value);
-			walkDir = rot * new Vector3 (0, 0, 1);
+			walkDir = rot * Vector3.forward;
 			walkDestination = pole.position + walkDir.normalized * dist;
 		}
 		agent.speed = walkSpeed;

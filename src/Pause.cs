@@ -41,8 +41,8 @@ public class Pause : MonoBehaviour {
 	}
 	private float hSliderValue = 0.5f;
 	private float brightnessValue = 0.5f;
-	public Color ambientDarkest = new Color(0,0,0);
-	public Color ambientLightest = new Color(1,1,1);
+	public Color ambientDarkest = Color.black;
+	public Color ambientLightest = Color.white;
 	void Start ()
 	{
 		float minimum = 0;
